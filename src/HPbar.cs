@@ -209,9 +209,8 @@ public class HPbar : MonoBehaviour
             Debug.Log("無敵モードが有効です。ダメージを無視します。");
             return;
         }
-        // Slip damage has no zero check, so it can drive HP negative without calling Die.
-        this.currentHP -= 2; 
-        UpdateHPBar();
+        // Through TakeDamage, so HP stops at 0 and Die is called.
+        TakeDamage(2);
     }
    
    // テスト用にHPを0にする

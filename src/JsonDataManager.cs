@@ -133,9 +133,7 @@ public class JsonDataManager : MonoBehaviour
         Debug.Log("loadflagsが呼ばれました");
         foreach (NamedData named_data in dataContainer.dataList)
         {
-            // Reads PlayerPrefs under "Flag_"+key, but SaveFlags writes under the bare key, so
-            // these lookups use a different name.
-            string key = "Flag_" + named_data.key;
+            string key = named_data.key;
             if (PlayerPrefs.HasKey(key))
             {
                 flags[named_data.key] = PlayerPrefs.GetInt(key) == 1;

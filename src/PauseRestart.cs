@@ -6,7 +6,7 @@ using System.Collections;
 /// <summary>
 /// Pause-menu restart button that also grows the button under the mouse.
 /// </summary>
-public class PauseRestart : MonoBehaviour
+public class PauseRestart : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
 
     public GameManager gameManager;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Persistent singleton holding the last checkpoint; the position is also stored in PlayerPrefs so
@@ -47,6 +48,8 @@ public class RespawnManager : MonoBehaviour
         PlayerPrefs.SetFloat("RespawnPointX", newRespawnPoint.x);
         PlayerPrefs.SetFloat("RespawnPointY", newRespawnPoint.y);
         PlayerPrefs.SetFloat("RespawnPointZ", newRespawnPoint.z);
+        PlayerPrefs.SetString("SavedScene", SceneManager.GetActiveScene().name); // Continueで戻るシーン
+        PlayerPrefs.SetInt("ContinueButtonEnabled", 1); // Continueボタンを有効にする
         PlayerPrefs.Save();
         Debug.Log("リスポーントリガーに触れましたので更新します！" + newRespawnPoint); // デバッグ用にリスポーン地点を表示
     }

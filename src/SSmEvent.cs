@@ -130,10 +130,11 @@ public class SSmEvent : MonoBehaviour
 		//カメラをターゲット位置に置く
 		this.mainCamera.transform.position = targetPosition;
 
+		this.followCamera.UnlockCamera();
 		//イベントオブジェクトを消滅
 		Destroy(this.gameObject);
-		// Destroy runs only at the end of the frame, so this call still happens; UnlockCamera in
-		// TriggerEvent may then be skipped.
+		// Destroy runs only at the end of the frame, so this call still happens; the camera is
+		// unlocked above, as UnlockCamera in TriggerEvent is skipped once the object is gone.
 		this.playerController.EventPlayerMove();
 		
 	}

@@ -21,6 +21,12 @@ public class UntilCamera : MonoBehaviour
         playerPos.z = mainCamera.transform.position.z;
         playerPos.y = 0;
         mainCamera.transform.position = playerPos;
+        // スコアに合わせてエンディングのイベントを始める
+        JsonDataManager jsonDataManager = FindAnyObjectByType<JsonDataManager>();
+        jsonDataManager.CheckTotalValue();
+        if (jsonDataManager.Score == "High") StartCoroutine(TriggerEvent());
+        else if (jsonDataManager.Score == "Medium") StartCoroutine(MediumEvent());
+        else StartCoroutine(LowEvent());
     }
 
     public IEnumerator TriggerEvent()

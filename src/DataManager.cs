@@ -1,0 +1,5 @@
+// おまけシーンではアニメーションイベントを無視する
+public class DataManager
+{
+    public static bool ignoreAnimationEvents;
+}
