@@ -80,7 +80,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 bool serialized = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
                 bool fill = (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-                    || (t.IsClass && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && !t.IsArray && !typeof(Delegate).IsAssignableFrom(t));
+                    || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && !t.IsArray && !typeof(Delegate).IsAssignableFrom(t));
                 if (serialized && fill && f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(t));
             }
         }
