@@ -102,8 +102,13 @@ public class PlayerController : MonoBehaviour
         isGameOver = true;
         SetGameState("gameover");
         Debug.Log("プレイヤーのゲームオーバー");
+        StartCoroutine(SaveNearEnemy());
+    }
 
-        // ダウンさせた敵を保存して数える
+    // 同じ接触でPlayerDownが敵を覚えてから、ダウンさせた敵を保存して数える
+    IEnumerator SaveNearEnemy()
+    {
+        yield return null;
         Collider2D nearEnemy = playerDown.GetStoredNearestEnemy();
         if (nearEnemy != null)
         {

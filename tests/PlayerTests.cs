@@ -56,8 +56,8 @@ public class PlayerTests
         Host.Trigger(s.player, im.gameObject);
         Assert.Equal(0, s.hp.currentHP);
         Assert.True(PlayerController.isGameOver);
-        Assert.Equal("Im", PlayerPrefs.GetString("nearEnemy"));
         Host.Run(0.4f);
+        Assert.Equal("Im", PlayerPrefs.GetString("nearEnemy"));
         Assert.True(s.gameOverUI.activeSelf);
         Assert.Empty(Host.Errors);
     }

@@ -18,14 +18,13 @@ public class ProgressTests
         Object.FindAnyObjectByType<TitleManager>().NewGameButton();
     }
 
-    // In the stage last built, an enemy of that type touches the player twice and takes its last HP.
+    // In the stage last built, an enemy of that type touches the player once and takes its last HP.
     static void Die(string type)
     {
         Host.Frame();
         Scenes.Stage s = Scenes.Last;
         GameObject enemy = Scenes.Enemy(type, 0.5f).gameObject;
-        s.hp.currentHP = 15;
-        Host.Trigger(s.player, enemy);
+        s.hp.currentHP = 5;
         Host.Trigger(s.player, enemy);
         Host.Frame();
         Assert.Equal(0, s.hp.currentHP);
