@@ -38,7 +38,8 @@ public class PlayerDown : MonoBehaviour
         }
     }
 
-    void OnTriggerEnter2D(Collider2D collision)
+    // PlayerControllerからも先に呼ばれる(GameOverより前に敵を覚える)
+    public void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.GetComponent<Enemy>() != null)
         {
