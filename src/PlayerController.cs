@@ -161,7 +161,6 @@ public class PlayerController : MonoBehaviour
 
         if (isDamege && (enemy != null || collision.GetComponent<EnemyAtkObj>() != null))
         {
-            playerDown.OnTriggerEnter2D(collision); // 倒した敵をGameOverより先に覚えさせる
             hpBar.decreaseHP(collision);
 
             // 敵に何回か当たったらダウン

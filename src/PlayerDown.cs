@@ -38,8 +38,7 @@ public class PlayerDown : MonoBehaviour
         }
     }
 
-    // PlayerControllerからも先に呼ばれる(GameOverより前に敵を覚える)
-    public void OnTriggerEnter2D(Collider2D collision)
+    void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.GetComponent<Enemy>() != null)
         {
