@@ -33,6 +33,7 @@ public class TitleManager : MonoBehaviour
     public GameManager gameManager;
 
     private AudioSource audioSource;
+    private Vector3 continuePoint; // Continueで置く位置
 
     public JsonDataManager jsonDataManager;
 
@@ -221,6 +222,8 @@ public class TitleManager : MonoBehaviour
     IEnumerator FadeOutAndContinueScene()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+        // 前のステージのGameManagerがロード時に復帰ポイントを消すので、先に読んでおく
+        continuePoint = RespawnManager.Instance.GetRespawnPoint();
         Debug.Log("SceneManager.sceneLoadedコールバックを登録しました。");
 
         if (fadeSceneLoader != null)
@@ -245,7 +248,7 @@ public class TitleManager : MonoBehaviour
         {
             // プレイヤーオブジェクトの位置を設定
             Transform playerTransform = playerObject.transform;
-            Vector3 respawnPoint = RespawnManager.Instance.GetRespawnPoint();
+            Vector3 respawnPoint = continuePoint;
             Debug.Log("リスポーンポイントを読み込んで移動させます" + respawnPoint);
 
 
