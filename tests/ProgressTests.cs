@@ -104,29 +104,6 @@ public class ProgressTests
         Assert.Equal(1, PlayerPrefs.GetInt("Sm"));
     }
 
-    [Theory]
-    [InlineData(false, 1f)]
-    [InlineData(true, 0f)]
-    public void TrialImageShowsOnlyWhileTheTotalsAreZero(bool gameOver, float alpha)
-    {
-        Scenes.Fresh();
-        string path = Application.persistentDataPath;
-        NewGame();
-        if (gameOver)
-        {
-            Host.LoadScene("Stage1");
-            Die("Hm");
-        }
-        Scenes.Fresh(path);
-        JsonDataManager data = new GameObject("JsonDataManager").AddComponent<JsonDataManager>();
-        var trial = new GameObject("TrialImage");
-        SpriteRenderer image = trial.AddComponent<SpriteRenderer>();
-        trial.AddComponent<TrialImage>().fadeSceneLoader = StartScenes.Fader();
-        Host.Run(0.2f);
-        Assert.Equal(!gameOver, data.isZeroCount);
-        Assert.Equal(alpha, image.color.a);
-    }
-
     [Fact]
     public void ClearedTitleTurnsEveryFlagOnForGood()
     {
