@@ -11,7 +11,6 @@ public class MenuTests
     static string Scene => SceneManager.GetActiveScene().name;
     static T Find<T>() where T : Object => Object.FindAnyObjectByType<T>();
     static void Click(object target, string handler) => target.GetType().GetMethod(handler).Invoke(target, null);
-    static void Tap(KeyCode key) { Host.Press(key); Host.Frame(); Host.Release(key); }
 
     // The scene stays until 0.1 s before the given time, then the next one loads.
     static void LoadsAfter(float seconds, string next)
@@ -24,8 +23,7 @@ public class MenuTests
 
     static TitleManager Title()
     {
-        Host.LoadScene("Title");
-        Host.Frame();
+        Scenes.Enter("Title");
         return Find<TitleManager>();
     }
 
@@ -40,8 +38,7 @@ public class MenuTests
             Scenes.Set(menu, "titleUI", new GameObject("TitleUI"));
         });
         Title();
-        Host.LoadScene("Reflection");
-        Host.Frame();
+        Scenes.Enter("Reflection");
         return Find<ReflectionManager>();
     }
 
@@ -106,8 +103,7 @@ public class MenuTests
         Host.Run(0.1f);
         Assert.Equal((false, Color.gray, Vector3.one), (title.btn.interactable, title.btn.GetComponentInChildren<TMP_Text>().color, title.btn.transform.GetChild(0).localScale));
 
-        Host.LoadScene("Stage1");
-        Host.Frame();
+        Scenes.Enter("Stage1");
         var point = new GameObject("RespawnPoint");
         point.transform.position = new Vector3(12, 5, 3);
         point.AddComponent<RespawnPointTrigger>();
@@ -198,10 +194,10 @@ public class MenuTests
         Scenes.Fresh();
         Title();
         new GameObject("SecretCommand").AddComponent<SecretCommand>();
-        Tap(KeyCode.F);
+        Scenes.Tap(KeyCode.F);
         Assert.Equal(0, PlayerPrefs.GetInt("GameCleared"));
         Host.Press(KeyCode.LeftControl);
-        Tap(KeyCode.F);
+        Scenes.Tap(KeyCode.F);
         Assert.Equal((1, 1), (PlayerPrefs.GetInt("GameCleared"), Scenes.Sound("Click").playCount));
         Assert.True(Title().btn4.gameObject.activeSelf);
     }
@@ -233,10 +229,10 @@ public class MenuTests
         Assert.Equal((new Vector3(5, -3.6f, 0), 1f), (right.transform.position, right.transform.localScale.x));
 
         Host.Run(2.3f);
-        Tap(KeyCode.Return);
+        Scenes.Tap(KeyCode.Return);
         Assert.Equal("end", PlayerController.gameState);
         Host.Run(0.3f);
-        Tap(KeyCode.Return);
+        Scenes.Tap(KeyCode.Return);
         Assert.True(Host.RunUntil(() => Scene == "Reflection", 1.1f));
         Assert.Equal(("", 0), (PlayerController.gameState, PlayerPrefs.GetInt("isReflection")));
         Assert.Empty(Host.Errors);
@@ -269,8 +265,7 @@ public class MenuTests
         Scenes.Fresh();
         Host.RegisterScene(scene, BuildOmake);
         DataManager.ignoreAnimationEvents = !ignored;
-        Host.LoadScene(scene);
-        Host.Frame();
+        Scenes.Enter(scene);
         var omake = Find<OmakeManager>();
         var events = Find<AnimationEventManager>();
         var background = GameObject.Find("omakehaikei2").GetComponent<SpriteRenderer>();
@@ -306,8 +301,8 @@ public class MenuTests
         Host.Frame();
         for (int i = 0; i < 2; i++)
         {
-            Tap(KeyCode.Z);
-            Tap(KeyCode.Z);
+            Scenes.Tap(KeyCode.Z);
+            Scenes.Tap(KeyCode.Z);
             Host.Run(0.4f);
             Assert.Equal(i == 0 ? 60f / 1.4f : 60f, camera.fieldOfView, 3);
             Assert.Equal(new Vector3(0, i == 0 ? -0.5f : 0, 0), camera.transform.position);

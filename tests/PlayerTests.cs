@@ -10,8 +10,7 @@ public class PlayerTests
     static Scenes.Stage Load(string key = null)
     {
         if (key != null) PlayerPrefs.SetInt(key, 1);
-        Host.LoadScene("Stage1");
-        Host.Frame();
+        Scenes.Enter("Stage1");
         return Scenes.Last;
     }
 
@@ -24,8 +23,6 @@ public class PlayerTests
     }
 
     static GameObject Thing(string tag) => new GameObject(tag + "Obj") { tag = tag };
-
-    static void Tap(KeyCode key) { Host.Press(key); Host.Frame(); Host.Release(key); Host.Frame(); }
 
     static float Meter(Scenes.Stage s) => Scenes.Get<Image>(s.gatya, "_image").fillAmount;
 
@@ -266,7 +263,7 @@ public class PlayerTests
         Host.Trigger(s.player, im.gameObject); // no harm while down
         Assert.Equal(225, s.hp.currentHP);
 
-        for (int i = 0; i < 20; i++) Tap(KeyCode.LeftArrow);
+        for (int i = 0; i < 20; i++) Scenes.Tap(KeyCode.LeftArrow);
         Assert.False(s.controller.isDown || s.down.isDownNow || Anim(s).GetTrigger("Down"));
         Assert.Equal(RigidbodyType2D.Dynamic, s.player.GetComponent<Rigidbody2D>().bodyType);
         Host.Frame();
@@ -284,9 +281,9 @@ public class PlayerTests
         Scenes.Fresh();
         var s = Load(easy ? "isEasyMode" : null);
         s.controller.isDown = true;
-        for (int i = 1; i < releases; i++) Tap(KeyCode.UpArrow);
+        for (int i = 1; i < releases; i++) Scenes.Tap(KeyCode.UpArrow);
         Assert.True(s.controller.isDown);
-        Tap(KeyCode.RightArrow);
+        Scenes.Tap(KeyCode.RightArrow);
         Assert.False(s.controller.isDown);
     }
 
@@ -298,7 +295,7 @@ public class PlayerTests
         Enemy im = Near();
         im.gatyaHPDec = 15;
         s.controller.isDown = true;
-        for (int i = 0; i < 6; i++) Tap(KeyCode.DownArrow);
+        for (int i = 0; i < 6; i++) Scenes.Tap(KeyCode.DownArrow);
         Assert.Equal(0.30f, Meter(s));
         Host.Trigger(s.player, im.gameObject);
         Host.Frame();

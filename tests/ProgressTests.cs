@@ -13,8 +13,7 @@ public class ProgressTests
     // The title's New Game, as the user clicks it.
     static void NewGame()
     {
-        Host.LoadScene("Title");
-        Host.Frame();
+        Scenes.Enter("Title");
         Object.FindAnyObjectByType<TitleManager>().NewGameButton();
     }
 
@@ -111,8 +110,7 @@ public class ProgressTests
         string path = Application.persistentDataPath;
         NewGame();
         PlayerPrefs.SetInt("GameCleared", 1);
-        Host.LoadScene("Title");
-        Host.Frame();
+        Scenes.Enter("Title");
         Assert.All(Keys, k => Assert.Equal(1, PlayerPrefs.GetInt(k)));
 
         // A game over writes the cached flags: they stay on, also after a restart.
@@ -158,8 +156,7 @@ public class ProgressTests
         }
         Transform camera = null;
         Host.RegisterScene("UntilEnd", () => camera = BuildUntilEnd());
-        Host.LoadScene("UntilEnd");
-        Host.Frame();
+        Scenes.Enter("UntilEnd");
         Assert.Equal(new Vector3(-10, 0, -10), camera.position);
         Host.Run(3.3f);
         Assert.Equal(afterPan, camera.position.x, 3);

@@ -40,6 +40,22 @@ public static class Scenes
     public static T Get<T>(object target, string field)
         => (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
+    // Loads a scene and runs one frame, so its objects' Start has run.
+    public static void Enter(string scene)
+    {
+        Host.LoadScene(scene);
+        Host.Frame();
+    }
+
+    // A key pressed for one frame, then released, and the frame that sees the release.
+    public static void Tap(KeyCode key)
+    {
+        Host.Press(key);
+        Host.Frame();
+        Host.Release(key);
+        Host.Frame();
+    }
+
     public static AudioSource Sound(string name) => GameObject.Find(name).GetComponent<AudioSource>();
 
     public static void Sounds()

@@ -15,17 +15,8 @@ public class StageFlowTests
             Scenes.BuildStage().player.transform.position = new Vector3(x, y, 0);
             new GameObject("PauseRestart").AddComponent<PauseRestart>();
         });
-        Host.LoadScene("Stage1");
-        Host.Frame();
+        Scenes.Enter("Stage1");
         return Scenes.Last;
-    }
-
-    static void Key(KeyCode key)
-    {
-        Host.Press(key);
-        Host.Frame();
-        Host.Release(key);
-        Host.Frame();
     }
 
     static GameObject Checkpoint(GameObject toucher, float x)
@@ -58,7 +49,7 @@ public class StageFlowTests
         var enemy = Scenes.Enemy("Im", 1).gameObject;
         Host.Trigger(s.player, enemy);
         Host.Trigger(s.player, enemy);
-        Key(KeyCode.Escape);
+        Scenes.Tap(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(GameManager.isPause && s.pauseUI.activeSelf);
 
@@ -80,12 +71,12 @@ public class StageFlowTests
     {
         Scenes.Fresh();
         var s = Stage();
-        Key(KeyCode.Escape);
-        Key(KeyCode.Escape);
+        Scenes.Tap(KeyCode.Escape);
+        Scenes.Tap(KeyCode.Escape);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(GameManager.isPause || s.pauseUI.activeSelf);
         Kill(s);
-        Key(KeyCode.Escape);
+        Scenes.Tap(KeyCode.Escape);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(GameManager.isPause || s.pauseUI.activeSelf);
     }
@@ -143,7 +134,7 @@ public class StageFlowTests
         Assert.True(s.gameOverUI.activeSelf && PlayerController.isGameOver);
         Assert.Equal(1.3f, s.retry.transform.localScale.x, 3);
 
-        Key(KeyCode.Return);
+        Scenes.Tap(KeyCode.Return);
         Assert.True(Host.RunUntil(() => Scenes.Last != s, 1));
         Host.Frame();
         var r = Scenes.Last;
@@ -164,14 +155,14 @@ public class StageFlowTests
         var s = Stage();
         Kill(s);
         Host.Run(0.4f);
-        for (int i = 0; i < presses; i++) Key(arrow);
+        for (int i = 0; i < presses; i++) Scenes.Tap(arrow);
         bool end = presses % 2 == 1;
         Assert.Equal(end ? 1f : 1.3f, s.retry.transform.localScale.x, 3);
         Assert.Equal(end ? 1.3f : 1f, s.end.transform.localScale.x, 3);
         Assert.Equal(presses, Scenes.Sound("Select").playCount);
         int loads = 0;
         SceneManager.sceneLoaded += (_, _) => loads++;
-        Key(run);
+        Scenes.Tap(run);
         Assert.True(Host.RunUntil(() => loads == 1, 1));
         Host.Run(0.5f);
         Assert.Equal(1, loads);
@@ -187,7 +178,7 @@ public class StageFlowTests
         Kill(s);
         Host.Run(0.4f);
         Host.MouseAt(new Vector2(400, 200));
-        Key(KeyCode.UpArrow);
+        Scenes.Tap(KeyCode.UpArrow);
         Assert.Equal(1.3f, s.end.transform.localScale.x, 3);
         Assert.Equal(1f, s.retry.transform.localScale.x, 3);
         Host.MouseAt(new Vector2(400, 260));
@@ -210,8 +201,8 @@ public class StageFlowTests
         Checkpoint(s.player, 12);
         Kill(s, "Wm");
         Host.Run(0.4f);
-        Key(KeyCode.DownArrow);
-        Key(KeyCode.Return);
+        Scenes.Tap(KeyCode.DownArrow);
+        Scenes.Tap(KeyCode.Return);
         Assert.True(Host.RunUntil(() => Active == "GameOverS2", 1));
         Host.Frame();
         Assert.Equal("end", PlayerController.gameState);
@@ -222,10 +213,10 @@ public class StageFlowTests
         Assert.True(player.GetComponent<Animator>().GetTrigger("WmmoveNN!"));
 
         Host.Run(2);
-        Key(KeyCode.Return);
+        Scenes.Tap(KeyCode.Return);
         Host.Run(1);
         Assert.Equal("GameOverS2", Active);
-        Key(KeyCode.Return);
+        Scenes.Tap(KeyCode.Return);
         Assert.True(Host.RunUntil(() => Active == "Title", 1));
         Assert.Equal("", PlayerController.gameState);
         Assert.Empty(Host.Errors);
@@ -238,8 +229,7 @@ public class StageFlowTests
     public void J13_GoalStopsThePlayerFadesAndLoadsTheNextStage(string from, string next)
     {
         Scenes.Fresh();
-        Host.LoadScene(from);
-        Host.Frame();
+        Scenes.Enter(from);
         var s = Scenes.Last;
         var goal = new GameObject("Goal").AddComponent<GoalObject>();
         Host.Frame();
