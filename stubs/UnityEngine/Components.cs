@@ -15,7 +15,7 @@ namespace UnityEngine
         public void MovePosition(Vector2 position) => transform.position = new Vector3(position.x, position.y, transform.position.z);
     }
 
-    public class Collider2D : Behaviour { public bool isTrigger { get; set; } }
+    public class Collider2D : Behaviour { }
     public class BoxCollider2D : Collider2D { }
 
     public class Collision2D

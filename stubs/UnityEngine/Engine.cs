@@ -118,7 +118,6 @@ namespace UnityEngine
                 copy.gameObject = go;
                 go.components.Add(copy);
                 map[c] = copy;
-                if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
             }
             foreach (Transform child in source.transform.children)
                 CloneTree(child.gameObject, map, from, to).transform.SetParent(go.transform);

@@ -13,7 +13,6 @@ namespace UnityStandIn
 
         public static IReadOnlyList<Exception> Errors => Engine.errors;
         public static bool HasQuit => Application.quit;
-        public static int FrameCount => Engine.frame;
 
         // Clears objects, scenes, time, input and PlayerPrefs in memory; PlayerPrefs are then read back
         // from the file in dataPath (a new folder when none is given).

@@ -113,7 +113,7 @@ namespace UnityEngine
         public bool CompareTag(string t) => gameObject.tag == t;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 worldPosition;
         internal readonly List<Transform> children = new List<Transform>();
@@ -121,7 +121,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion rotation { get; set; } = Quaternion.identity;
         public Vector3 right => rotation * Vector3.right;
-        public int childCount => children.Count;
 
         // World position; children move with their parent.
         public Vector3 position
@@ -145,14 +144,11 @@ namespace UnityEngine
             parent = newParent;
             newParent?.children.Add(this);
         }
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -160,7 +156,6 @@ namespace UnityEngine
         internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Engine.time + time));
     }
 
