@@ -125,6 +125,7 @@ public class JsonDataManager : MonoBehaviour
             flags.Add(named_data.key, flagValue);
             Debug.Log($"{named_data.key} flag is set to {flagValue}");
         }
+        SaveFlags(); // 保存されたフラグもリセットする
     }
     
     // flagyの初期化

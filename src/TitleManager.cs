@@ -132,8 +132,8 @@ public class TitleManager : MonoBehaviour
             Debug.Log($"無敵モードの初期状態: {isInvincible}");
         }
 
-        // シーン遷移時のPlayerPrefs.isReflectionを0に戻す
-        if (PlayerPrefs.GetInt("isReflection", 0) == 1)
+        // シーン遷移時のPlayerPrefs.isReflectionとisReflectionEndingを0に戻す
+        if (PlayerPrefs.GetInt("isReflection", 0) == 1 || PlayerPrefs.GetInt("isReflectionEnding", 0) == 1)
         {
             // シーン遷移時にリグラビエイションモードをリセットする処理
             PlayerPrefs.SetInt("isReflection", 0);

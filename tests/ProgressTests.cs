@@ -94,6 +94,7 @@ public class ProgressTests
         NewGame();
         Assert.Equal(Keys, Totals().Keys);
         Assert.All(Totals().Values, v => Assert.Equal(0, v));
+        Assert.Equal(0, PlayerPrefs.GetInt("Im")); // the saved flag too
 
         // The next game over writes the flags from the reset totals.
         Host.LoadScene("Stage1");
@@ -142,7 +143,8 @@ public class ProgressTests
     [InlineData(0, "High", 15f, 15f)] // a reflection ending takes its choice
     [InlineData(20, "Medium", 7f, 7f)]
     [InlineData(20, "Low", 7f, -10f)]
-    public void EndingPansTheCameraForTheScore(int total, string choice, float afterPan, float atEnd)
+    [InlineData(17, "Low", 15f, 15f, true)] // the title after a reflection ending drops its choice
+    public void EndingPansTheCameraForTheScore(int total, string choice, float afterPan, float atEnd, bool titleBetween = false)
     {
         Scenes.Fresh();
         JsonDataManager data = new GameObject("JsonDataManager").AddComponent<JsonDataManager>();
@@ -153,6 +155,11 @@ public class ProgressTests
         {
             PlayerPrefs.SetInt("isReflectionEnding", 1);
             PlayerPrefs.SetString("Test", choice);
+        }
+        if (titleBetween)
+        {
+            PlayerPrefs.SetInt("IsFirstRun", 0); // the title has been seen before the reflection
+            Scenes.Enter("Title");
         }
         Transform camera = null;
         Host.RegisterScene("UntilEnd", () => camera = BuildUntilEnd());
