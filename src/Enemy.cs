@@ -61,6 +61,12 @@ public class Enemy : MonoBehaviour
             SetColor(Color.gray);
             newSpawn = true;
             Debug.Log(enemyType + "がダウンしました");
+
+            // 起き上がったら(newSpawnが戻ったら)HPと色を元に戻す
+            yield return new WaitUntil(() => !newSpawn);
+            currentHP = enemyHP;
+            SetColor(originalColor);
+            Debug.Log(enemyType + "が起き上がりました");
         }
     }
 

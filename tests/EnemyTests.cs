@@ -170,6 +170,8 @@ public class EnemyTests
         Host.Run(4.8f);
         Assert.Equal(x, e.transform.position.x);
         Assert.True(Host.RunUntil(() => e.transform.position.x < x, 0.5f));
+        Assert.Equal(10, e.currentHP); // up with its full HP and colour
+        Assert.Equal(Color.white, e.GetComponent<SpriteRenderer>().color);
     }
 
     [Theory]
