@@ -74,6 +74,7 @@ public class FadeSceneLoader : MonoBehaviour
         string sceneName = SceneManager.GetActiveScene().name;
         string nextScene = sceneName == "Stage1" ? "Stage2" : sceneName == "Stage2" ? "Stage3" : "UntilEnd";
         Debug.Log("次のシーンをロードします: " + nextScene);
+        RespawnManager.Instance.ClearRespawnPoint(); // 前のステージの復帰ポイントを持ち越さない
         SceneManager.LoadScene(nextScene);
     }
 }

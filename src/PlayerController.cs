@@ -11,6 +11,7 @@ public class PlayerController : MonoBehaviour
     // 敵に当たった回数(ダウンで0に戻す)
     private static int hitsTaken;
     private int hitsToDown = 3;
+    public float fallLine = -10f; // これより下に落ちたら転落
 
     public bool isDown;
     public bool isNowNN;
@@ -30,6 +31,8 @@ public class PlayerController : MonoBehaviour
     // どのStartより先にgameStateを決める
     void Awake()
     {
+        hitsTaken = 0; // ステージごとに0から数える
+
         // エンドシーンでは"end"のまま、ゲームは終わり
         if (gameState == "end")
         {
@@ -62,6 +65,13 @@ public class PlayerController : MonoBehaviour
         {
             isDamege = true;
             StartCoroutine(ClearDownUp());
+        }
+
+        // ステージの下に落ちたら最後の復帰ポイントに戻し、体力を戻す
+        if (transform.position.y < fallLine)
+        {
+            RespawnManager.Instance.RespawnPlayer(gameObject);
+            HPbar.OnPlayerFall();
         }
     }
 
@@ -163,8 +173,8 @@ public class PlayerController : MonoBehaviour
         {
             hpBar.decreaseHP(collision);
 
-            // 敵に何回か当たったらダウン
-            if (enemy != null)
+            // 敵に何回か当たったらダウン(ゲームオーバーにした接触は数えない)
+            if (enemy != null && gameState == "playing")
             {
                 hitsTaken++;
                 if (hitsTaken >= hitsToDown)

@@ -271,6 +271,20 @@ public class PlayerTests
         Host.Trigger(s.player, im.gameObject);
         Assert.Equal(215, s.hp.currentHP);
         Assert.False(s.controller.isDown); // hit count reset
+
+        // A new stage counts from 0, and the contact that ends the game does not put the player down.
+        Host.Trigger(s.player, im.gameObject);
+        Scenes.Enter("Stage2");
+        s = Scenes.Last;
+        im = Near();
+        Host.Trigger(s.player, im.gameObject);
+        Host.Trigger(s.player, im.gameObject);
+        Assert.False(s.controller.isDown);
+        s.hp.currentHP = 5;
+        Host.Trigger(s.player, im.gameObject);
+        Host.Frame();
+        Assert.Equal("gameover", PlayerController.gameState);
+        Assert.False(s.controller.isDown || Anim(s).GetTrigger("Down"));
     }
 
     [Theory]

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityStandIn;
 using Xunit;
 
-// J4 pause and restart, J5 checkpoints, J7 game over and end, J13 stage clear.
+// J4 pause and restart, J5 checkpoints, J7 game over and end, J13 stage clear, J18 falling.
 public class StageFlowTests
 {
     // Stage1 as Scenes builds it, with the pause menu's restart button and the player placed at (x, y).
@@ -233,6 +233,7 @@ public class StageFlowTests
         var s = Scenes.Last;
         var goal = new GameObject("Goal").AddComponent<GoalObject>();
         Host.Frame();
+        Checkpoint(s.player, 12);
         var body = s.player.GetComponent<Rigidbody2D>();
         body.velocity = new Vector2(3, 0);
         Host.Trigger(s.player, goal.gameObject);
@@ -240,6 +241,7 @@ public class StageFlowTests
         Assert.Equal(Vector2.zero, body.velocity);
         Assert.True(Host.RunUntil(() => Active == next, 1));
         Assert.Equal(1f, s.game.fadeSceneLoader.fadeImage.color.a, 3);
+        Assert.Equal(0f, GameObject.FindWithTag("Player")?.transform.position.x ?? 0f); // not at the checkpoint left behind
         Assert.Empty(Host.Errors);
     }
 
@@ -256,5 +258,24 @@ public class StageFlowTests
         Assert.Equal("Stage1", Active);
         Host.Trigger(s.player, goal.gameObject);
         Assert.True(Host.RunUntil(() => Active == "Stage2", 1));
+    }
+
+    [Fact]
+    public void J18_AFallBelowTheStagePutsThePlayerAtTheLastCheckpointWithFullHpAndNoHits()
+    {
+        Scenes.Fresh();
+        var s = Stage();
+        Checkpoint(s.player, 12);
+        GameObject im = Scenes.Enemy("Im", 14).gameObject;
+        Host.Frame();
+        Host.Trigger(s.player, im);
+        Host.Trigger(s.player, im);
+        s.player.transform.position = new Vector3(14, -10.5f, 0);
+        Host.Frame();
+        Assert.Equal(new Vector3(12, 2, 5), s.player.transform.position);
+        Assert.Equal(255, s.hp.currentHP);
+        Host.Trigger(s.player, im);
+        Assert.False(s.controller.isDown); // hits counted from 0 again
+        Assert.Empty(Host.Errors);
     }
 }
