@@ -27,7 +27,6 @@ public static class Scenes
         Host.Reset(dataPath);
         PlayerController.isGameOver = PlayerController.isGameEnd = false;
         PlayerController.gameState = "";
-        PlayerController.ResetHitsTaken();
         GameManager.isPause = false;
         DataManager.ignoreAnimationEvents = false;
         StartScenes.Register();
