@@ -25,6 +25,7 @@ public class GatyaHPbar: MonoBehaviour
     /// </summary>
     private bool HPInitialization = true;
     private bool EasyBool;
+    private int keyUpCount; // Updateで数えた、方向キーを離した回数
 
     private void Start()
     {
@@ -50,6 +51,15 @@ public class GatyaHPbar: MonoBehaviour
         ResetHP();
 
         EasyBool = PlayerPrefs.GetInt("isEasyMode", 0) == 1;
+    }
+
+    // キーを離したのはフレームごとにしか分からないので、Updateで数えてFixedUpdateで使う
+    private void Update()
+    {
+        if (!GameManager.isPause && playerController.isDown && (Input.GetKeyUp(KeyCode.UpArrow) || Input.GetKeyUp(KeyCode.DownArrow) || Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow)))
+        {
+            keyUpCount++;
+        }
     }
 
     private void FixedUpdate()
@@ -103,11 +113,11 @@ public class GatyaHPbar: MonoBehaviour
         }
 
         // 矢印キーが押されたら現在のHPを増やす
-         if (Input.GetKeyUp(KeyCode.UpArrow) || Input.GetKeyUp(KeyCode.DownArrow) || Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow))
+         if (keyUpCount > 0)
          {
-             // Only key releases count, so holding a key adds nothing. Frames without a release
-             // drain the meter instead.
-             IncreaseHP();
+             // Only key releases count, each once, so holding a key adds nothing. Steps without a
+             // release drain the meter instead.
+             for (; keyUpCount > 0; keyUpCount--) IncreaseHP();
              lastInputTime = Time.time; // 最後に方向キーが押された時間を記録
          }
          else

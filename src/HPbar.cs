@@ -81,7 +81,7 @@ public class HPbar : MonoBehaviour
         Enemy enemyscript = collision.gameObject.GetComponent<Enemy>();
 
         // Invincible mode only ignores hits once HP is at or below 30, so damage still lands until
-        // then and HP is kept from reaching zero this way.
+        // then; TakeDamage keeps HP from reaching zero.
         if (PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1 && this.currentHP <= 30)
         {
             Debug.Log("無敵モードが有効です。ダメージを無視します。");
@@ -159,6 +159,8 @@ public class HPbar : MonoBehaviour
     void TakeDamage(int damage){
         // Clamping to zero before Die keeps the bar from showing negative fill.
         currentHP -= damage;
+        // 無敵モードではHPが0にならない
+        if (currentHP <= 0 && PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1) currentHP = 1;
         if(currentHP <= 0){
             currentHP = 0;
             Die();

@@ -433,8 +433,8 @@ public class PlayerAttack : MonoBehaviour
           //ムゲンじゃなかったらデータを保存する処理
         if(!isMugen)
         {
-            //弾数を99にする
-            currentAmmo = 99;
+            //弾数を1減らす
+            currentAmmo--;
 
             //データ保存
             SaveAmmo();
@@ -501,8 +501,8 @@ public class PlayerAttack : MonoBehaviour
           //ムゲンじゃなかったらデータを保存する処理
         if(!isMugen)
         {
-            //弾数を99にする
-            currentAmmo = 99;
+            //弾数を1減らす
+            currentAmmo--;
 
             //データ保存
             SaveAmmo();

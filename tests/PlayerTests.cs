@@ -77,19 +77,21 @@ public class PlayerTests
     }
 
     [Theory]
-    [InlineData(31, 21)]
-    [InlineData(30, 30)]
-    public void J6_InvincibleModeIgnoresHitsAt30HpOrLess(int hp, int after)
+    [InlineData(31, 21, 10)]
+    [InlineData(30, 30, 10)]
+    [InlineData(40, 1, 50)] // a hit larger than the HP left does not end the game
+    public void J6_InvincibleModeIgnoresHitsAt30HpOrLess(int hp, int after, int power)
     {
         Scenes.Fresh();
         var s = Load("InvincibleMode");
-        Enemy im = Near();
+        Enemy im = Near(1, power);
         s.hp.currentHP = hp;
         Host.Trigger(s.player, im.gameObject);
         Assert.Equal(after, s.hp.currentHP);
         Host.AnimationEvent(s.player, "DamagePerTime");
         Host.AnimationEvent(s.player, "slipDamage");
         Assert.Equal(after, s.hp.currentHP);
+        Assert.False(PlayerController.isGameOver);
     }
 
     [Fact]
@@ -146,7 +148,7 @@ public class PlayerTests
         GameObject arrow = GameObject.Find("yumiya(Clone)");
         Assert.Equal(new Vector3(-2.41f, 0.31f, 0), arrow.transform.position);
         Assert.Equal(-1, arrow.transform.localScale.x);
-        Assert.Equal(99, PlayerPrefs.GetInt("PlayerAmmo"));
+        Assert.Equal(19, PlayerPrefs.GetInt("PlayerAmmo"));
 
         s.player.transform.localScale = Vector3.one;
         Host.Press(KeyCode.DownArrow);
@@ -156,6 +158,7 @@ public class PlayerTests
         GameObject under = GameObject.Find("yumiyaUnder(Clone)");
         Vector3 from = new Vector3(2.61f, -1.19f, 0);
         Assert.Equal(from, under.transform.position);
+        Assert.Equal("18", s.shellLabel.text);
         Host.Run(1);
         Vector3 path = under.transform.position - from;
         Assert.Equal(-20, System.Math.Atan2(path.y, path.x) * 180 / System.Math.PI, 2);
@@ -264,6 +267,7 @@ public class PlayerTests
         Assert.Equal(225, s.hp.currentHP);
 
         for (int i = 0; i < 20; i++) Scenes.Tap(KeyCode.LeftArrow);
+        Host.Frame(); // a release counts at the next physics step
         Assert.False(s.controller.isDown || s.down.isDownNow || Anim(s).GetTrigger("Down"));
         Assert.Equal(RigidbodyType2D.Dynamic, s.player.GetComponent<Rigidbody2D>().bodyType);
         Host.Frame();
@@ -298,6 +302,7 @@ public class PlayerTests
         for (int i = 1; i < releases; i++) Scenes.Tap(KeyCode.UpArrow);
         Assert.True(s.controller.isDown);
         Scenes.Tap(KeyCode.RightArrow);
+        Host.Frame();
         Assert.False(s.controller.isDown);
     }
 
@@ -310,6 +315,7 @@ public class PlayerTests
         im.gatyaHPDec = 15;
         s.controller.isDown = true;
         for (int i = 0; i < 6; i++) Scenes.Tap(KeyCode.DownArrow);
+        Host.Frame();
         Assert.Equal(0.30f, Meter(s));
         Host.Trigger(s.player, im.gameObject);
         Host.Frame();
