@@ -86,8 +86,8 @@ public class HmController : MonoBehaviour
             {
                 animator.SetBool("Attack", true);          // ジャンプ時にAttacktrue中もループしている。
                 
-                // The jump runs 0.4 s after the Attack animation starts.
-                Invoke("JumpAttack", idleTimeBeforeJump); // 待機時間を設けてジャンプ
+                // The jump runs 0.4 s after the Attack animation starts; one is queued per wind-up.
+                if (!IsInvoking("JumpAttack")) Invoke("JumpAttack", idleTimeBeforeJump); // 待機時間を設けてジャンプ
             }
             else if (Vector2.Distance(transform.position, playerTr.position) < search)
             {

@@ -107,17 +107,19 @@ public class ImController : MonoBehaviour
             }
             
             // spwneventからの追跡の場合は、spwnへの移動
+            bool isChaseMoved = false;
             if (this.spwnEnemyEvent.isChasePlayer && this.canAttack && !playerController.isDown && !playerDown.isSSmotion){ 
                 this.MoveAction();
+                isChaseMoved = true;
             }else {
                 this.animator.SetBool("Walk", false);
             }
             
-            // The distance checks run even when the chase branch above already moved, so both can
-            // call MoveAction and move twice in one step.
+            // The distance checks run after the chase branch; a step that already moved there does not
+            // move again.
             if (Vector2.Distance(this.transform.position, playerTr.position) < attackRange && this.canAttack){
                 this.Attack(); // xをzoneに進めるまでの攻撃
-            }else if (Vector2.Distance(this.transform.position, playerTr.position) < search){
+            }else if (Vector2.Distance(this.transform.position, playerTr.position) < search && !isChaseMoved){
                 this.MoveAction();
             }else if(!this.spwnEnemyEvent.isChasePlayer && !isOffChaseFlag){
                 this.animator.SetBool("Walk", false); 

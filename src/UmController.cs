@@ -95,8 +95,8 @@ public class UmController : MonoBehaviour
             {
                 animator.SetBool("Attack", true);
 
-                // 攻撃範囲内に入ったらインボーク（遅延して実行）
-                Invoke("JumpAttack", idleTimeBeforeJump);
+                // 攻撃範囲内に入ったらインボーク（遅延して実行）、待機中は一度だけ
+                if (!IsInvoking("JumpAttack")) Invoke("JumpAttack", idleTimeBeforeJump);
             }
             else if (Vector2.Distance(transform.position, playerTr.position) < search)// 攻撃範囲外なら近づく
             {

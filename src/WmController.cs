@@ -113,6 +113,7 @@ public class WmController : MonoBehaviour
             if (Vector2.Distance(transform.position, playerTr.position) < search && canAttack
             && !playerController.isDown && !playerDown.isSSmotion && !playerController.isDownUp && !isDownUpWating)
             {
+                canAttack = false; // 攻撃中は次の攻撃を始めない
                 StartCoroutine(Attack());
             }
 

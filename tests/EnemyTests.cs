@@ -65,6 +65,9 @@ public class EnemyTests
         Assert.True(anim.GetBool("Attack"));
         Assert.Equal(-vx, rb.velocity.x, 3);
         Assert.Equal(vy, rb.velocity.y, 3);
+        rb.velocity = Vector2.zero; // landed: no second leap from the same wind-up
+        Host.Run(0.5f);
+        Assert.Equal(Vector2.zero, rb.velocity);
         Assert.Empty(Host.Errors);
     }
 
@@ -105,8 +108,9 @@ public class EnemyTests
         Assert.True(anim.GetBool("Attack"));
         Assert.True(e.transform.position.x < 8);
         Assert.True(Host.RunUntil(() => !anim.GetBool("Attack"), 3));
+        Host.Frame();
         float x = e.transform.position.x;
-        Assert.True(x <= 2.05f);
+        Assert.Equal(2f, x, 2); // one rush of 6 units, not one a step
         Host.Run(1.5f);
         Assert.Equal(x, e.transform.position.x);
     }
@@ -312,6 +316,10 @@ public class EnemyTests
         float x = chaser.transform.position.x;
         Host.Run(0.5f);
         Assert.True(chaser.transform.position.x < x - 0.5f);
+        chaser.transform.position = new Vector3(10, -3.6f, 0); // in search range too: still speed 2
+        Host.Run(0.5f);
+        Assert.Equal(9f, chaser.transform.position.x, 1);
+        chaser.transform.position = new Vector3(40, -3.6f, 0);
         Host.Trigger(stop.gameObject, chaser.gameObject);
         Assert.False(spwn.isChasePlayer);
         x = chaser.transform.position.x;
