@@ -60,7 +60,7 @@ public class PauseRestart : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         transform.localScale = originalScale*zoomScale;
 
         // SEを再生
-        audioSource.Play();
+        audioSource2.Play();
     }
 
     //サイズを元に戻す

@@ -38,11 +38,10 @@ public class RespawnManager : MonoBehaviour
 
     public void SetRespawnPoint(Vector3 newRespawnPoint)
     {
-        respawnPoint = newRespawnPoint;
-        // These edits change only the copy that is saved; respawnPoint in memory keeps the
-        // trigger's own y and z, so the saved y is always -3.6 and z is 0.
+        // The saved and the in-memory point both take y -3.6 and z 0.
         newRespawnPoint.y = -3.6f;  // y座標を更新
         newRespawnPoint.z = 0f;  // z座標を更新
+        respawnPoint = newRespawnPoint;
 
         // リスポーンポイントの座標をPlayerPrefsに保存
         PlayerPrefs.SetFloat("RespawnPointX", newRespawnPoint.x);
@@ -55,8 +54,7 @@ public class RespawnManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads PlayerPrefs rather than the field, so the result can differ in y and z from where
-    /// RespawnPlayer puts the player.
+    /// Reads PlayerPrefs rather than the field.
     /// </summary>
     public Vector3 GetRespawnPoint()
     {
@@ -76,9 +74,10 @@ public class RespawnManager : MonoBehaviour
     public void ClearRespawnPoint()
     {
         // Only X is deleted; with Y fixed at -3.6 and Z at 0 on save, the defaults give the same
-        // point (0, -3.6, 0).
+        // point (0, -3.6, 0). The point in memory goes back to it too.
         PlayerPrefs.DeleteKey("RespawnPointX");
         PlayerPrefs.Save();
+        respawnPoint = GetRespawnPoint();
     }
 
 }

@@ -89,7 +89,7 @@ public class StageFlowTests
         var restart = Object.FindAnyObjectByType<PauseRestart>();
         restart.GetComponent<IPointerEnterHandler>().OnPointerEnter(new PointerEventData());
         Assert.Equal(1.3f, restart.transform.localScale.x, 3);
-        Assert.Equal(1, Scenes.Sound("Click").playCount);
+        Assert.Equal(1, Scenes.Sound("Select").playCount);
         restart.GetComponent<IPointerExitHandler>().OnPointerExit(new PointerEventData());
         Assert.Equal(1f, restart.transform.localScale.x, 3);
     }
@@ -272,10 +272,21 @@ public class StageFlowTests
         Host.Trigger(s.player, im);
         s.player.transform.position = new Vector3(14, -10.5f, 0);
         Host.Frame();
-        Assert.Equal(new Vector3(12, 2, 5), s.player.transform.position);
+        Assert.Equal(new Vector3(12, -3.6f, 0), s.player.transform.position);
         Assert.Equal(255, s.hp.currentHP);
         Host.Trigger(s.player, im);
         Assert.False(s.controller.isDown); // hits counted from 0 again
+
+        // The next stage's fall does not go back to the checkpoint of the stage left behind.
+        var goal = new GameObject("Goal").AddComponent<GoalObject>();
+        Host.Frame();
+        Host.Trigger(s.player, goal.gameObject);
+        Assert.True(Host.RunUntil(() => Active == "Stage2", 1));
+        Host.Frame();
+        GameObject player = Scenes.Last.player;
+        player.transform.position = new Vector3(14, -10.5f, 0);
+        Host.Frame();
+        Assert.Equal(new Vector3(0, -3.6f, 0), player.transform.position);
         Assert.Empty(Host.Errors);
     }
 }
