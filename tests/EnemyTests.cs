@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
-// J11 enemies, J12 cut-scenes.
+// Enemies, cut-scenes.
 public class EnemyTests
 {
     static SpwnEnemyEvent spwn;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-// J1 start, J2 title menu, J3 secret command, J16 Reflection menu, J17 Omake gallery.
+// Start, title menu, secret command, Reflection menu, Omake gallery.
 public class MenuTests
 {
     static string Scene => SceneManager.GetActiveScene().name;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-// J6 player health, J8 attacks, J9 down and up, J10 walls.
+// Player health, attacks, down and up, walls.
 public class PlayerTests
 {
     // Stage1, with a PlayerPrefs switch set before it loads; one frame so Start has run.
@@ -29,7 +29,7 @@ public class PlayerTests
     static Animator Anim(Scenes.Stage s) => s.player.GetComponent<Animator>();
 
     [Fact]
-    public void J6_HitsHurtHealsHealAndZeroHpEndsTheGame()
+    public void HitsHurtHealsHealAndZeroHpEndsTheGame()
     {
         Scenes.Fresh();
         var s = Load();
@@ -65,7 +65,7 @@ public class PlayerTests
     [InlineData(true, false, false, 5, 2)]  // 2.5 to even
     [InlineData(false, true, false, 10, 0)] // a blinking enemy does no harm
     [InlineData(true, false, true, 7, 7)]   // attack objects are not halved
-    public void J6_DamageRules(bool easy, bool blink, bool shot, int power, int lost)
+    public void DamageRules(bool easy, bool blink, bool shot, int power, int lost)
     {
         Scenes.Fresh();
         var s = Load(easy ? "isEasyMode" : null);
@@ -80,7 +80,7 @@ public class PlayerTests
     [InlineData(31, 21, 10)]
     [InlineData(30, 30, 10)]
     [InlineData(40, 1, 50)] // a hit larger than the HP left does not end the game
-    public void J6_InvincibleModeIgnoresHitsAt30HpOrLess(int hp, int after, int power)
+    public void InvincibleModeIgnoresHitsAt30HpOrLess(int hp, int after, int power)
     {
         Scenes.Fresh();
         var s = Load("InvincibleMode");
@@ -95,7 +95,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J6_DamagePerTimeHalvesAndSlipDamageCanEndTheGame()
+    public void DamagePerTimeHalvesAndSlipDamageCanEndTheGame()
     {
         Scenes.Fresh();
         var s = Load();
@@ -111,7 +111,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J6_HealIgnoredAtFullHpRegenerationAndFrameSprite()
+    public void HealIgnoredAtFullHpRegenerationAndFrameSprite()
     {
         Scenes.Fresh();
         var s = Load();
@@ -133,7 +133,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J8_BowAndDownArrowShootOnThePlayersSide()
+    public void BowAndDownArrowShootOnThePlayersSide()
     {
         Scenes.Fresh();
         PlayerPrefs.SetInt("PlayerAmmo", 20);
@@ -174,7 +174,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J8_ArrowAttackWaits02SecondsBeforeTheNext()
+    public void ArrowAttackWaits02SecondsBeforeTheNext()
     {
         Scenes.Fresh();
         var s = Load();
@@ -187,7 +187,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J8_EmptyBowWithNoArrowsAndItemsRefillTo99()
+    public void EmptyBowWithNoArrowsAndItemsRefillTo99()
     {
         Scenes.Fresh();
         PlayerPrefs.SetInt("PlayerAmmo", 0);
@@ -215,7 +215,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J8_UnlimitedModeShowsTheMarkAndKeepsTheCount()
+    public void UnlimitedModeShowsTheMarkAndKeepsTheCount()
     {
         Scenes.Fresh();
         PlayerPrefs.SetInt("PlayerAmmo", 20);
@@ -229,7 +229,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J8_KickOnTheFacingSideBlinksEnemiesAndGoesAfter02s()
+    public void KickOnTheFacingSideBlinksEnemiesAndGoesAfter02s()
     {
         Scenes.Fresh();
         var s = Load();
@@ -250,7 +250,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J9_HitsPutThePlayerDownAndAFullMeterStandsItUp()
+    public void HitsPutThePlayerDownAndAFullMeterStandsItUp()
     {
         Scenes.Fresh();
         var s = Load();
@@ -294,7 +294,7 @@ public class PlayerTests
     [Theory]
     [InlineData(false, 20)]
     [InlineData(true, 13)]
-    public void J9_EachReleaseFillsFiveOrEightInEasyMode(bool easy, int releases)
+    public void EachReleaseFillsFiveOrEightInEasyMode(bool easy, int releases)
     {
         Scenes.Fresh();
         var s = Load(easy ? "isEasyMode" : null);
@@ -307,7 +307,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J9_IdleDrainsTheMeterAndAnEnemysActionLowersIt()
+    public void IdleDrainsTheMeterAndAnEnemysActionLowersIt()
     {
         Scenes.Fresh();
         var s = Load();
@@ -331,7 +331,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void J10_WallLoses10PerMeleeTickAnd20PerArrowOncePerHalfSecondAndBreaksAt0()
+    public void WallLoses10PerMeleeTickAnd20PerArrowOncePerHalfSecondAndBreaksAt0()
     {
         Scenes.Fresh();
         var s = Load();

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
-// J14 progress data (data.json totals, their flags in PlayerPrefs) and J15 the ending's camera.
+// Progress data (data.json totals, their flags in PlayerPrefs) and the ending's camera.
 public class ProgressTests
 {
     static readonly string[] Keys = { "Hm", "Sm", "Mm", "Bm", "Im", "SSm", "Wm", "Um", "Km", "MW" };

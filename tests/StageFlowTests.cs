@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityStandIn;
 using Xunit;
 
-// J4 pause and restart, J5 checkpoints, J7 game over and end, J13 stage clear, J18 falling.
+// Pause and restart, checkpoints, game over and end, stage clear, falling.
 public class StageFlowTests
 {
     // Stage1 as Scenes builds it, with the pause menu's restart button and the player placed at (x, y).
@@ -40,7 +40,7 @@ public class StageFlowTests
     static string Active => SceneManager.GetActiveScene().name;
 
     [Fact]
-    public void J4_EscPausesAndRestartResumesResetsHitsAndArrowsAndReloadsAtTheCheckpoint()
+    public void EscPausesAndRestartResumesResetsHitsAndArrowsAndReloadsAtTheCheckpoint()
     {
         Scenes.Fresh();
         PlayerPrefs.SetInt("PlayerAmmo", 5);
@@ -67,7 +67,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J4_EscResumesAndDoesNothingDuringGameOver()
+    public void EscResumesAndDoesNothingDuringGameOver()
     {
         Scenes.Fresh();
         var s = Stage();
@@ -82,7 +82,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J4_RestartButtonGrowsUnderThePointerAndShrinksBack()
+    public void RestartButtonGrowsUnderThePointerAndShrinksBack()
     {
         Scenes.Fresh();
         Stage();
@@ -95,7 +95,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J5_CheckpointSavesItsXAndGoesAndOnlyTheNextLoadPlacesThePlayerThere()
+    public void CheckpointSavesItsXAndGoesAndOnlyTheNextLoadPlacesThePlayerThere()
     {
         Scenes.Fresh();
         var s = Stage();
@@ -111,7 +111,7 @@ public class StageFlowTests
     [Theory]
     [InlineData(true, 0f)]
     [InlineData(false, 12f)]
-    public void J5_CheckpointAtXZeroOrTouchedByAnEnemyKeepsTheScenePosition(bool byPlayer, float x)
+    public void CheckpointAtXZeroOrTouchedByAnEnemyKeepsTheScenePosition(bool byPlayer, float x)
     {
         Scenes.Fresh();
         var s = Stage(3, -2);
@@ -122,7 +122,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J7_HpZeroShowsGameOverAfterAMomentAndRetryReloadsWithFullHpAndArrows()
+    public void HpZeroShowsGameOverAfterAMomentAndRetryReloadsWithFullHpAndArrows()
     {
         Scenes.Fresh();
         PlayerPrefs.SetInt("PlayerAmmo", 5);
@@ -149,7 +149,7 @@ public class StageFlowTests
     [Theory]
     [InlineData(KeyCode.DownArrow, 1, KeyCode.Return, "GameOverS2")]
     [InlineData(KeyCode.UpArrow, 2, KeyCode.Space, "Stage1")]
-    public void J7_ArrowKeysSwitchTheChoiceAndEnterOrSpaceRunsIt(KeyCode arrow, int presses, KeyCode run, string scene)
+    public void ArrowKeysSwitchTheChoiceAndEnterOrSpaceRunsIt(KeyCode arrow, int presses, KeyCode run, string scene)
     {
         Scenes.Fresh();
         var s = Stage();
@@ -171,7 +171,7 @@ public class StageFlowTests
 
     // The pointer's hover wins over the keys; a click off both buttons does nothing.
     [Fact]
-    public void J7_HoverChoosesAndAClickRunsOnlyOnAButton()
+    public void HoverChoosesAndAClickRunsOnlyOnAButton()
     {
         Scenes.Fresh();
         var s = Stage();
@@ -194,7 +194,7 @@ public class StageFlowTests
     // End: the end scene with gameState "end", the player left where the scene puts it (even with a
     // checkpoint) playing the downing enemy's animation; Enter returns to "Title" only after 2.5 s.
     [Fact]
-    public void J7_EndLoadsTheEndSceneWhereThePlayerPlaysItsEnemyAndEnterAfterAWhileGoesToTitle()
+    public void EndLoadsTheEndSceneWhereThePlayerPlaysItsEnemyAndEnterAfterAWhileGoesToTitle()
     {
         Scenes.Fresh();
         var s = Stage();
@@ -226,7 +226,7 @@ public class StageFlowTests
     [InlineData("Stage1", "Stage2")]
     [InlineData("Stage2", "Stage3")]
     [InlineData("Stage3", "UntilEnd")]
-    public void J13_GoalStopsThePlayerFadesAndLoadsTheNextStage(string from, string next)
+    public void GoalStopsThePlayerFadesAndLoadsTheNextStage(string from, string next)
     {
         Scenes.Fresh();
         Scenes.Enter(from);
@@ -246,7 +246,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J13_AnEnemyAtTheGoalClearsNothing()
+    public void AnEnemyAtTheGoalClearsNothing()
     {
         Scenes.Fresh();
         var s = Stage();
@@ -261,7 +261,7 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void J18_AFallBelowTheStagePutsThePlayerAtTheLastCheckpointWithFullHpAndNoHits()
+    public void AFallBelowTheStagePutsThePlayerAtTheLastCheckpointWithFullHpAndNoHits()
     {
         Scenes.Fresh();
         var s = Stage();
