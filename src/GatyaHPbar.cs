@@ -220,7 +220,7 @@ public class GatyaHPbar: MonoBehaviour
     private void UpdateHPBar()
     {
         // For example, 35 of 100 gives a fill of 0.35.
-        float fillAmount = (float)currentHP / (float)maxHP;
+        float fillAmount = (float)currentHP / maxHP;
         _image.fillAmount = fillAmount;
     }
 

@@ -41,7 +41,7 @@ public class HPbar : MonoBehaviour
         this.playerDown = FindAnyObjectByType<PlayerDown>();
 
         // イージーモードのフラグを取得(1ならイージーモード)
-        isEasyMode = PlayerPrefs.GetInt("isEasyMode", (int)0) == 1;
+        isEasyMode = PlayerPrefs.GetInt("isEasyMode", 0) == 1;
 
         GameObject hpbar_waku = GameObject.Find("HPbar_waku");
         hpbar_Image = hpbar_waku.GetComponent<Image>();
@@ -82,7 +82,7 @@ public class HPbar : MonoBehaviour
 
         // Invincible mode only ignores hits once HP is at or below 30, so damage still lands until
         // then; TakeDamage keeps HP from reaching zero.
-        if (PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1 && this.currentHP <= 30)
+        if (PlayerPrefs.GetInt("InvincibleMode", 0) == 1 && this.currentHP <= 30)
         {
             Debug.Log("無敵モードが有効です。ダメージを無視します。");
             return;
@@ -141,7 +141,7 @@ public class HPbar : MonoBehaviour
     /// mode blocks it at any HP here.
     /// </summary>
     public void FinishDecreaseHP(Collider2D nearestEnemy){
-        if (PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1)
+        if (PlayerPrefs.GetInt("InvincibleMode", 0) == 1)
         {
             Debug.Log("無敵モードが有効です。ダメージを無視します。");
             return;
@@ -160,7 +160,7 @@ public class HPbar : MonoBehaviour
         // Clamping to zero before Die keeps the bar from showing negative fill.
         currentHP -= damage;
         // 無敵モードではHPが0にならない
-        if (currentHP <= 0 && PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1) currentHP = 1;
+        if (currentHP <= 0 && PlayerPrefs.GetInt("InvincibleMode", 0) == 1) currentHP = 1;
         if(currentHP <= 0){
             currentHP = 0;
             Die();
@@ -199,14 +199,14 @@ public class HPbar : MonoBehaviour
     private void UpdateHPBar(){
         // Cast to float avoids integer division, which would give 0 for any HP below max; 128/255
         // gives about 0.5.
-        float ratio = (float)currentHP / (float)maxHP;
+        float ratio = (float)currentHP / maxHP;
         _image.fillAmount = ratio;
     }
     
     // 水地帯にいるプレイヤーにスリップダメージを与える
     void slipDamage()
     {
-        if (PlayerPrefs.GetInt("InvincibleMode", (int)0) == 1)
+        if (PlayerPrefs.GetInt("InvincibleMode", 0) == 1)
         {
             Debug.Log("無敵モードが有効です。ダメージを無視します。");
             return;

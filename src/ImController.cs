@@ -166,7 +166,6 @@ public class ImController : MonoBehaviour
     private void Attack(){
         this.canAttack = false;
         this.animator.SetTrigger("ImAttack");
-        Rigidbody2D rb = GetComponent<Rigidbody2D>();
         attackTime = Time.time;
         Invoke("ResetAttackCooldown", this.attackCooldown);
         

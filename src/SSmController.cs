@@ -141,8 +141,6 @@ public class SSmController : MonoBehaviour
         // 攻撃アニメーションを再生
         this.animator.SetTrigger("Attack");
 
-        Rigidbody2D rb = GetComponent<Rigidbody2D>();
-
         //攻撃した時間
         attackTime = Time.time;
 

@@ -177,8 +177,6 @@ public class SmController : MonoBehaviour
         // 攻撃アニメーションを再生
         this.animator.SetBool("SmAttack",true);
 
-        Rigidbody2D rb = GetComponent<Rigidbody2D>();
-
         //攻撃した時間
         attackTime = Time.time;
 
