@@ -32,11 +32,11 @@ public class HmController : MonoBehaviour
         enemy = gameObject.GetComponent<Enemy>();
         playerTr = GameObject.FindGameObjectWithTag("Player").transform; // プレイヤーのTransformを取得
         //HmAttackのAudioSource取得
-        GameObject AttackSE = GameObject.Find("Hm_Attack");
-        attackhm = AttackSE.GetComponent<AudioSource>();
+        GameObject AttackAudioObject = GameObject.Find("Hm_Attack");
+        attackhm = AttackAudioObject.GetComponent<AudioSource>();
         //Downの音を取得
-        GameObject ClickEnd = GameObject.Find("Hm_Down");
-        DownSE = ClickEnd.GetComponent<AudioSource>();
+        GameObject DownAudioObject = GameObject.Find("Hm_Down");
+        DownSE = DownAudioObject.GetComponent<AudioSource>();
     }
 
     void Update()

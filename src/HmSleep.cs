@@ -35,8 +35,8 @@ public class HmSleep : MonoBehaviour
         GameObject soundObject = GameObject.Find("Kick");
         audioSource = soundObject.GetComponent<AudioSource>();
         //Downの音を取得
-        GameObject ClickEnd = GameObject.Find("Hm_Down");
-        DownSE = ClickEnd.GetComponent<AudioSource>();
+        GameObject DownAudioObject = GameObject.Find("Hm_Down");
+        DownSE = DownAudioObject.GetComponent<AudioSource>();
 
     }
 

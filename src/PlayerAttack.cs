@@ -473,20 +473,20 @@ public class PlayerAttack : MonoBehaviour
         }else
         {
             //弓矢のオブジェクトを生成
-            GameObject newHmArrow = Instantiate(yumiyaPrefab, playerPos +  new Vector3(2.41f * direction , 3.91f, 0), Quaternion.identity);
+            GameObject newArrow = Instantiate(yumiyaPrefab, playerPos +  new Vector3(2.41f * direction , 3.91f, 0), Quaternion.identity);
 
 
             //弓矢を左向きに変更
             if(playerTr.localScale.x < 0)
             {
-                newHmArrow.transform.localScale = new Vector3(-1, 1, 1);
+                newArrow.transform.localScale = new Vector3(-1, 1, 1);
             }
 
             //弓矢を親オブジェクトの子にする
-            newHmArrow.transform.SetParent(this.transform);
+            newArrow.transform.SetParent(this.transform);
 
             //弓矢オブジェクトを有効化
-            newHmArrow.SetActive(true); 
+            newArrow.SetActive(true); 
 
             StartCoroutine(AttackAnimationEnd());
         }
@@ -545,20 +545,20 @@ public class PlayerAttack : MonoBehaviour
         }else
         {
             //弓矢のオブジェクトを生成
-            GameObject newHmArrow = Instantiate(yumiyaUnderPrefab, playerPos +  new Vector3(2.61f * direction , 2.41f, 0), Quaternion.identity);
+            GameObject newArrow = Instantiate(yumiyaUnderPrefab, playerPos +  new Vector3(2.61f * direction , 2.41f, 0), Quaternion.identity);
 
 
             //弓矢を左向きに変更
             if(playerTr.localScale.x < 0)
             {
-                newHmArrow.transform.localScale = new Vector3(-1, 1, 1);
+                newArrow.transform.localScale = new Vector3(-1, 1, 1);
             }
 
             //弓矢を親オブジェクトの子にする
-            newHmArrow.transform.SetParent(this.transform);
+            newArrow.transform.SetParent(this.transform);
 
             //弓矢オブジェクトを有効化
-            newHmArrow.SetActive(true); 
+            newArrow.SetActive(true); 
 
             StartCoroutine(AttackAnimationEnd());
         }
