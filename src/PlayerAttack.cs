@@ -592,7 +592,7 @@ public class PlayerAttack : MonoBehaviour
             hasCollectedItem = true;
 
             //弾数99
-            currentAmmo = 99;
+            currentAmmo = initialAmmo;
 
             //弾を保存
             SaveAmmo();
@@ -618,7 +618,7 @@ public class PlayerAttack : MonoBehaviour
             hasCollectedItem = true;
 
             //弾数99
-            currentAmmo = 99;
+            currentAmmo = initialAmmo;
 
             //弾を保存
             SaveAmmo();
