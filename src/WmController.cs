@@ -175,7 +175,11 @@ public class WmController : MonoBehaviour
             // When the player is not down, the enemy snaps to the full rush target.
             transform.position = targetPosition;
         }
-        isDownUpWating = true;
+        // プレイヤーがダウン中のみ起き上がりを待つ
+        if (playerController.isDown)
+        {
+            isDownUpWating = true;
+        }
     }
 
     private IEnumerator StopAttack()

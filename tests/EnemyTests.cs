@@ -113,6 +113,8 @@ public class EnemyTests
         Assert.Equal(2f, x, 2); // one rush of 6 units, not one a step
         Host.Run(1.5f);
         Assert.Equal(x, e.transform.position.x);
+        // a missed rush does not wait for a down-up: it rushes again after its cooldown and rest
+        Assert.True(Host.RunUntil(() => anim.GetBool("Attack"), 3.5f));
     }
 
     [Theory]
